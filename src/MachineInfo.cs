@@ -1,0 +1,89 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Text;
+using System.Text.RegularExpressions;
+
+namespace Evvitor.PCCarer.Client.Framework.Nsp
+{
+    /// <summary>
+    /// MachineInfo
+    /// </summary>
+    public abstract class MachineInfo
+    {
+
+        /// <summary>
+        /// GetMachineInfo
+        /// </summary>
+        /// <param name="psn">PSN</param>
+        /// <returns></returns>
+        public static string GetMachineInfo(string psn)
+        {
+            // The psn argument is ignored; the serial is always read again through
+            // DeviceID.GetPsn.
+            string url = "http://172.16.134.119/SoftwareGuard1/WebPort/Servlet/Servlet_GetType.aspx";
+            try
+            {
+                url += "?sn=" + DeviceID.GetPsn();
+            }
+            catch (Exception err)
+            {
+                // Returns the inner exception text, which is empty when the failure had no inner
+                // exception.
+                return "error:" + err.InnerException;
+            }
+
+            WebRequest request = WebRequest.Create(url);
+
+            request.Credentials = CredentialCache.DefaultCredentials;
+
+            // Network and HTTP errors are not caught here and propagate to the caller.
+            HttpWebResponse response = (HttpWebResponse)request.GetResponse();
+
+            Stream resStream = response.GetResponseStream();
+            // The response body is decoded as GB2312.
+            StreamReader resStreamReader = new StreamReader(resStream, Encoding.GetEncoding("GB2312"));
+            String resString = resStreamReader.ReadToEnd();
+
+            resStreamReader.Close();
+            resStream.Close();
+            response.Close();
+            return MachineInfoParse.GetIntance().Parse(resString);
+        }
+    }
+
+    abstract class MachineInfoParse
+    {
+        public abstract string Parse(string input);
+
+        public static MachineInfoParse GetIntance()
+        {
+            return new DefaultMachineInfoParse();
+        }
+    }
+
+
+    class DefaultMachineInfoParse : MachineInfoParse
+    {
+        /// <summary>
+        /// Scans two-character windows for a digit followed by a letter and keeps text through that
+        /// letter. For "15ABC" the match is at i=0, i becomes 1, and Remove(2) returns "15". Input
+        /// with no such pair ends in an ArgumentOutOfRangeException from Substring.
+        /// </summary>
+        public override string Parse(string input)
+        {
+            bool flag = true;
+            int i = 0;
+            while (flag)
+            {
+                string temp = input.Substring(i, 2);
+                if (Regex.IsMatch(temp, @"^[0-9]+[a-zA-Z]"))
+                {
+                    flag = false;
+                }
+                i++;
+            }
+            return input.Remove(i + 1);
+        }
+    }
+}
