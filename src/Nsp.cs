@@ -49,60 +49,48 @@ namespace Evvitor.PCCarer.Client.Framework.Nsp
     /// Three 60-character inline fields at offsets 0, 60 and 120 fill the declared 180 bytes
     /// exactly.
     /// </summary>
-    [StructLayout(LayoutKind.Explicit, Pack = 1, Size = 180)]
+    [StructLayout(LayoutKind.Sequential, Pack = 1, Size = 180)]
     public struct IPINFO
     {
         /// <summary>
         /// ByValTStr with SizeConst marshals the string as a fixed inline buffer of that many
         /// characters, truncating longer values.
         /// </summary>
-        [FieldOffset(0)]
         [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 60)]
         public string Province;  //省份名
-        [FieldOffset(60)]
         [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 60)]
         public string City;  //城市名
-        [FieldOffset(120)]
         [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 60)]
         public string County;  //地区名
     }
     //搜集信息
-    [StructLayout(LayoutKind.Explicit, Pack = 1, Size = 204)]
+    [StructLayout(LayoutKind.Sequential, Pack = 1, Size = 204)]
     internal struct USERINFO_EX
     {
         /// <summary>
         /// Each offset starts where the previous field ends: 0+40=40, 40+40=80, 80+20=100,
         /// 100+20=120 and 120+80=200.
         /// </summary>
-        [FieldOffset(0)]
         [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 40)]
         public string RealName; //客户姓名
-        [FieldOffset(40)]
         [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 40)]
         public string Telephone;  //联系电话
-        [FieldOffset(80)]
         [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 20)]
         public string MobilePhone;  //联系手机
-        [FieldOffset(100)]
         [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 20)]
         public string BuyDate;  //购买日期
-        [FieldOffset(120)]
         [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 80)]
         public string Email;   //E－MAIL地址（约束）
         /// <summary>
         /// Sex is marshalled as a 4-byte integer, so it occupies bytes 200 to 203.
         /// </summary>
-        [FieldOffset(200)]
         [MarshalAs(UnmanagedType.I4)]
         public int Sex;   //性别
         //匹配WEB界面
-        [FieldOffset(204)]
         [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 24)]
         public string Provence;  //省份
-        [FieldOffset(228)]
         [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 32)]
         public string City;  //市
-        [FieldOffset(260)]
         [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 40)]
         public string Street;  //街道
     }
@@ -110,10 +98,9 @@ namespace Evvitor.PCCarer.Client.Framework.Nsp
     /// The struct holds a single 40-character inline string and nothing else, matching its 40-byte
     /// size.
     /// </summary>
-    [StructLayout(LayoutKind.Explicit, Pack = 1, Size = 40)]
+    [StructLayout(LayoutKind.Sequential, Pack = 1, Size = 40)]
     internal struct STRINGPARAM
     {
-        [FieldOffset(0)]
         [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 40)]
         public string StringParam;
     }
