@@ -94,7 +94,7 @@ namespace Evvitor.PCCarer.Client.Framework.Nsp
                 if (value == Gender.Male)
                     gender = "1";
                 else if (value == Gender.Female)
-                    gender = "2";
+                    gender = "0";
                 else
                     gender = "-1";//未知
             }
@@ -274,7 +274,7 @@ namespace Evvitor.PCCarer.Client.Framework.Nsp
             string expression = "customername=" + customerName + "&gender=" + gender + "&phone=" + phone + "&mobilephone="
                 + mobilePhone + "&email=" + email + "&purchasedate=" + purchaseDate + "&companyname=" + companyName
                 + "&postcode=" + postCode + "&purchaseadd=" + purchaseAdd + "&province=" + province + "&city=" + city
-                + "&country=" + county + "&address=" + address;
+                + "&county=" + county + "&address=" + address;
             return expression;
         }
 
@@ -317,6 +317,9 @@ namespace Evvitor.PCCarer.Client.Framework.Nsp
                             break;
                         case "mobilephone":
                             mobilePhone = st[1];
+                            break;
+                        case "email":
+                            email = st[1];
                             break;
                         case "purchasedate":
                             // The date text is kept as given and is only parsed when PurchaseDate
