@@ -64,9 +64,12 @@ namespace Evvitor.PCCarer.Client.Framework.Nsp.Example
                     detail.FromString(argument);
                     Console.WriteLine(engine.RegisterUser(detail));
                     break;
+                case "machineinfo":
+                    Console.WriteLine(MachineInfo.GetMachineInfo(argument));
+                    break;
                 default:
                     Console.WriteLine("commands: psn, setpsn SN, setcachepsn SN, setautoflag TEXT, autoflags, deleteautoflags,"
-                        + " uuid, pcname, productversion, pnlist, ipinfo, userinfo, register TEXT");
+                        + " uuid, pcname, productversion, pnlist, ipinfo, userinfo, register TEXT, machineinfo [SN]");
                     return 1;
             }
             return 0;

@@ -1,4 +1,5 @@
 using System;
+using System.Configuration;
 using System.IO;
 using System.Net;
 using System.Text;
@@ -21,7 +22,7 @@ namespace Evvitor.PCCarer.Client.Framework.Nsp
         {
             // The psn argument is ignored; the serial is always read again through
             // DeviceID.GetPsn.
-            string url = "http://172.16.134.119/SoftwareGuard1/WebPort/Servlet/Servlet_GetType.aspx";
+            string url = !string.IsNullOrEmpty(ConfigurationManager.AppSettings["MachineInfoUrl"]) ? ConfigurationManager.AppSettings["MachineInfoUrl"] : "http://172.16.134.119/SoftwareGuard1/WebPort/Servlet/Servlet_GetType.aspx";
             try
             {
                 url += "?sn=" + DeviceID.GetPsn();
