@@ -72,6 +72,15 @@ static char *read_record(void)
 	return line;
 }
 
+static int has_record(void)
+{
+	char *record = read_record();
+	int stored = record != NULL;
+
+	free(record);
+	return stored;
+}
+
 /* Copies len bytes of src into dst of size bytes, cut at a UTF-8 character's start, NUL ended. */
 static void copy_cut(char *dst, size_t size, const char *src, size_t len)
 {
@@ -108,7 +117,6 @@ static int store(const char *text, int must_exist)
 {
 	const char *path = getenv("NSP_STORE");
 	char name[40];
-	char *record;
 	FILE *file;
 
 	get_value(text, "customername", name, sizeof name);
@@ -116,12 +124,8 @@ static int store(const char *text, int must_exist)
 		return INVALID_PARAMETERS;
 	if (!connected)
 		return NOT_LOGIN;
-	record = read_record();
-	free(record);
-	if (record != NULL && !must_exist)
-		return OPERATION_FAILURE;
-	if (record == NULL && must_exist)
-		return NOT_REGISTER;
+	if (has_record() != must_exist)
+		return must_exist ? NOT_REGISTER : OPERATION_FAILURE;
 	if (path == NULL || (file = fopen(path, "w")) == NULL)
 		return OPERATION_FAILURE;
 	fprintf(file, "%s\n", text);
@@ -164,22 +168,15 @@ int NSP_Disconnect(void)
 
 int NSP_Login2(void)
 {
-	char *record;
-
 	if (!connected)
 		return NOT_LOGIN;
-	record = read_record();
-	free(record);
-	return record != NULL ? SUCCESS : NOT_REGISTER;
+	return has_record() ? SUCCESS : NOT_REGISTER;
 }
 
 int NSP_CheckMIDStatus(SNSTATUS_FLAGS *status)
 {
-	char *record = read_record();
-
-	free(record);
 	status->Validity = 1;
-	status->UserAssigned = record != NULL;
+	status->UserAssigned = has_record();
 	status->UserApplied = 0;
 	status->UserInfoNeeded = 0;
 	return SUCCESS;
