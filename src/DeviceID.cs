@@ -96,6 +96,7 @@ namespace Evvitor.PCCarer.Client.Framework.Nsp
                 if (hkeyLen != null)
                 {
                     hkeyLen.SetValue("PSNFrom", 1, Microsoft.Win32.RegistryValueKind.DWord);
+                    hkeyLen.Close();
                 }
                 else
                 {
@@ -202,7 +203,7 @@ namespace Evvitor.PCCarer.Client.Framework.Nsp
 				{
 					if (System.IO.File.Exists(fileName))
 					{
-						using (System.IO.FileStream file = new System.IO.FileStream(fileName, System.IO.FileMode.Open))
+						using (System.IO.FileStream file = new System.IO.FileStream(fileName, System.IO.FileMode.Open, System.IO.FileAccess.Read))
 						{
 							using (System.IO.StreamReader sw = new System.IO.StreamReader(file))
 							{

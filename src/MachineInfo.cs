@@ -39,16 +39,14 @@ namespace Evvitor.PCCarer.Client.Framework.Nsp
             request.Credentials = CredentialCache.DefaultCredentials;
 
             // Network and HTTP errors are not caught here and propagate to the caller.
-            HttpWebResponse response = (HttpWebResponse)request.GetResponse();
-
-            Stream resStream = response.GetResponseStream();
+            String resString;
+            using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
+            using (Stream resStream = response.GetResponseStream())
             // The response body is decoded as GB2312.
-            StreamReader resStreamReader = new StreamReader(resStream, Encoding.GetEncoding("GB2312"));
-            String resString = resStreamReader.ReadToEnd();
-
-            resStreamReader.Close();
-            resStream.Close();
-            response.Close();
+            using (StreamReader resStreamReader = new StreamReader(resStream, Encoding.GetEncoding("GB2312")))
+            {
+                resString = resStreamReader.ReadToEnd();
+            }
             return MachineInfoParse.GetIntance().Parse(resString);
         }
     }
@@ -68,14 +66,14 @@ namespace Evvitor.PCCarer.Client.Framework.Nsp
     {
         /// <summary>
         /// Scans two-character windows for a digit followed by a letter and keeps text through that
-        /// letter. For "15ABC" the match is at i=0, i becomes 1, and Remove(2) returns "15". Input
-        /// with no such pair ends in an ArgumentOutOfRangeException from Substring.
+        /// letter. For "15ABC" the match is at i=1, i becomes 2, and Remove(3) returns "15A". Input
+        /// with no such pair is returned whole.
         /// </summary>
         public override string Parse(string input)
         {
             bool flag = true;
             int i = 0;
-            while (flag)
+            while (flag && i < input.Length - 1)
             {
                 string temp = input.Substring(i, 2);
                 if (Regex.IsMatch(temp, @"^[0-9]+[a-zA-Z]"))
@@ -84,6 +82,8 @@ namespace Evvitor.PCCarer.Client.Framework.Nsp
                 }
                 i++;
             }
+            if (flag)
+                return input;
             return input.Remove(i + 1);
         }
     }

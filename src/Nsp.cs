@@ -108,7 +108,7 @@ namespace Evvitor.PCCarer.Client.Framework.Nsp
     {
         Male = 1,
         Female = 0,
-        Unknown = 1,
+        Unknown = -1,
     }
     internal class NspConstants
     {

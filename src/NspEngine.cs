@@ -108,9 +108,8 @@ namespace Evvitor.PCCarer.Client.Framework.Nsp
                         userInfo = (UserInfoObject)serializer.Deserialize(file);
                         file.Close();
                     }
-                    // A cached record with a name is returned without comparing its SN with the
-                    // current serial.
-                    if (!string.IsNullOrEmpty(userInfo.RealName))
+                    // A cached record with a name is returned only for the current serial.
+                    if (userInfo.SN == userDetail.Sn && !string.IsNullOrEmpty(userInfo.RealName))
                     {
                         userDetail.CustomerName = userInfo.RealName;
                         userDetail.Phone = userInfo.Telephone;
@@ -357,7 +356,11 @@ namespace Evvitor.PCCarer.Client.Framework.Nsp
             }
             finally
             {
-                Disconnect();
+                try
+                {
+                    Disconnect();
+                }
+                catch { }
                 userDetail = userInfo;
             }
         }
@@ -457,7 +460,11 @@ namespace Evvitor.PCCarer.Client.Framework.Nsp
             }
             finally
             {
-                Disconnect();
+                try
+                {
+                    Disconnect();
+                }
+                catch { }
             }
         }
 

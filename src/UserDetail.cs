@@ -76,8 +76,8 @@ namespace Evvitor.PCCarer.Client.Framework.Nsp
         {
             get
             {
-                // Stored gender text other than "1" or "0", including the initial empty string,
-                // reads back as Male.
+                // Stored gender text other than "1", "0" or "-1", including the initial empty
+                // string, reads back as Male.
                 Gender g = Gender.Male;
                 if (gender == "1")
                 {
@@ -86,6 +86,10 @@ namespace Evvitor.PCCarer.Client.Framework.Nsp
                 else if (gender == "0")
                 {
                     g = Gender.Female;
+                }
+                else if (gender == "-1")
+                {
+                    g = Gender.Unknown;
                 }
                 return g;
             }

@@ -63,6 +63,13 @@ namespace Evvitor.PCCarer.Client.Framework.Nsp.Tests
             Array.Sort(flags);
             Assert.Equal(new[] { "first", "second" }, flags);
 
+            // A flag file that someone else holds open, sharing it for reading only, is still read.
+            string cache = Path.GetDirectoryName(DeviceID.SnCachePath) + @"\Cache";
+            using (new FileStream(Directory.GetFiles(cache)[0], FileMode.Open, FileAccess.Read, FileShare.Read))
+            {
+                Assert.Equal(2, DeviceID.GetAutoFlags().Length);
+            }
+
             Assert.True(DeviceID.DeleteAutoFlags());
             Assert.Empty(DeviceID.GetAutoFlags());
         }

@@ -12,6 +12,9 @@ namespace Evvitor.PCCarer.Client.Framework.Nsp.Tests
         {
             WriteDevice("PSN=AB1234");
             Assert.Equal("20A", MachineInfo.GetMachineInfo("AB1234"));
+
+            WriteDevice("PSN=EF9012");
+            Assert.Equal("NOTYPE", MachineInfo.GetMachineInfo("EF9012"));
         }
 
         [Fact]

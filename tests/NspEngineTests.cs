@@ -65,6 +65,37 @@ namespace Evvitor.PCCarer.Client.Framework.Nsp.Tests
         }
 
         [Fact]
+        public void WithoutTheNspLibraryTheResultsStillComeBack()
+        {
+            WriteDevice("PSN=AB1234");
+            // A copy of the output folder without libNsp.so, run in a domain of its own, where
+            // Mono looks for the library beside the copied assemblies.
+            string bare = Path.Combine(Path.GetDirectoryName(DevicePath), "no-nsp");
+            Directory.CreateDirectory(bare);
+            foreach (string file in Directory.GetFiles(Path.GetDirectoryName(typeof(NspEngineTests).Assembly.Location)))
+            {
+                if (Path.GetFileName(file) != "libNsp.so")
+                {
+                    File.Copy(file, Path.Combine(bare, Path.GetFileName(file)));
+                }
+            }
+            AppDomainSetup setup = new AppDomainSetup();
+            setup.ApplicationBase = bare;
+            AppDomain domain = AppDomain.CreateDomain("no-nsp", null, setup);
+            domain.DoCallBack(GetUserInfoAndRegister);
+            Assert.Equal(NspOperationResult.NoNsp, domain.GetData("userinfo"));
+            Assert.Equal(NspOperationResult.OperationFailure, domain.GetData("register"));
+            AppDomain.Unload(domain);
+        }
+
+        static void GetUserInfoAndRegister()
+        {
+            UserDetail user;
+            AppDomain.CurrentDomain.SetData("userinfo", new NspEngine().GetUserInfo(out user));
+            AppDomain.CurrentDomain.SetData("register", new NspEngine().RegisterUser(Owner("张三")));
+        }
+
+        [Fact]
         public void UserInfoNeedsASerial()
         {
             UserDetail user;
