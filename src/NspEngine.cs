@@ -67,8 +67,9 @@ namespace Evvitor.PCCarer.Client.Framework.Nsp
             }
             catch (Exception ex)
             {
-                // Unlike SetServerURL and Connect, this discards the original exception.
-                throw new Exception("Nsp is not completely installed");
+                // Disconnect runs only in finally blocks, so a missing library is answered as a
+                // result rather than thrown over the caller's own result.
+                return NspOperationResult.NoNsp;
             }
         }
 
@@ -356,11 +357,7 @@ namespace Evvitor.PCCarer.Client.Framework.Nsp
             }
             finally
             {
-                try
-                {
-                    Disconnect();
-                }
-                catch { }
+                Disconnect();
                 userDetail = userInfo;
             }
         }
@@ -460,11 +457,7 @@ namespace Evvitor.PCCarer.Client.Framework.Nsp
             }
             finally
             {
-                try
-                {
-                    Disconnect();
-                }
-                catch { }
+                Disconnect();
             }
         }
 
