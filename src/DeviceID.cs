@@ -17,23 +17,23 @@ namespace Evvitor.PCCarer.Client.Framework.Nsp
 		/// The {0} placeholder is filled with a fresh GUID per flag, so each call to SetAutoFlag
 		/// writes a separate file in the Cache directory.
 		/// </summary>
-		private const string fileName = @"\Lenovo\Sn\Cache\{0}.txt";
+		private const string startCachePath = @"\Lenovo\Sn\Cache\{0}.txt";
 		public static string SnCachePath
 		{
 			get
 			{
-				return Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData).ToString() + snCachePath;              
+				return Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + snCachePath;              
 			}
 		}
 
 		/// <summary>
-		/// StartCathePath
+		/// StartCachePath
 		/// </summary>
-		private static string StartCathePath
+		private static string StartCachePath
 		{
 			get
 			{
-				return Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData).ToString() + fileName;
+				return Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + startCachePath;
 			}
 		}
 
@@ -89,33 +89,33 @@ namespace Evvitor.PCCarer.Client.Framework.Nsp
 		/// </summary>
 		public static bool SetPSN(string psn)
 		{
-			bool Success = true;
+			bool success = true;
 			try
 			{
-                Microsoft.Win32.RegistryKey hkeyLen = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Evritra", true); 
-                if (hkeyLen != null)
+                Microsoft.Win32.RegistryKey evritraKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Evritra", true); 
+                if (evritraKey != null)
                 {
-                    hkeyLen.SetValue("PSNFrom", 1, Microsoft.Win32.RegistryValueKind.DWord);
-                    hkeyLen.Close();
+                    evritraKey.SetValue("PSNFrom", 1, Microsoft.Win32.RegistryValueKind.DWord);
+                    evritraKey.Close();
                 }
                 else
                 {
-                    Success = false;
+                    success = false;
                 }
-                if (Success)
+                if (success)
                 {
                     STRINGPARAM stringparam = new STRINGPARAM();
                     stringparam.StringParam = psn;
-                    Success = MidlibWrapper.MID_SetPSN(ref stringparam);
+                    success = MidlibWrapper.MID_SetPSN(ref stringparam);
 
                 }
                
 			}
 			catch
 			{
-				Success = false;
+				success = false;
 			}
-			return Success;
+			return success;
 		}
 
         /// <summary>
@@ -164,7 +164,7 @@ namespace Evvitor.PCCarer.Client.Framework.Nsp
 			{
 				// Each flag gets a unique file name, so repeated calls accumulate flags rather
 				// than overwrite one.
-				string fileNewName = string.Format(StartCathePath, Guid.NewGuid().ToString());
+				string fileNewName = string.Format(StartCachePath, Guid.NewGuid());
 	
 				if (!System.IO.File.Exists(fileNewName))
 				{
@@ -198,16 +198,16 @@ namespace Evvitor.PCCarer.Client.Framework.Nsp
 				// Reads every file in the Cache directory, not only ones written by SetAutoFlag,
 				// and keeps the first non-empty line of each. A missing directory makes GetFiles
 				// throw, which yields an empty array.
-				string[] files = System.IO.Directory.GetFiles(System.IO.Path.GetDirectoryName(StartCathePath));
+				string[] files = System.IO.Directory.GetFiles(System.IO.Path.GetDirectoryName(StartCachePath));
 				foreach (string fileName in files)
 				{
 					if (System.IO.File.Exists(fileName))
 					{
 						using (System.IO.FileStream file = new System.IO.FileStream(fileName, System.IO.FileMode.Open, System.IO.FileAccess.Read))
 						{
-							using (System.IO.StreamReader sw = new System.IO.StreamReader(file))
+							using (System.IO.StreamReader sr = new System.IO.StreamReader(file))
 							{
-								string startExt = sw.ReadLine();
+								string startExt = sr.ReadLine();
 								if (!string.IsNullOrEmpty(startExt))
 								{
 									flags.Add(startExt);
@@ -234,7 +234,7 @@ namespace Evvitor.PCCarer.Client.Framework.Nsp
 			{
 				// Deletes every file in the Cache directory; stops at the first failure and
 				// returns false, leaving the remaining files in place.
-				string[] files = System.IO.Directory.GetFiles(System.IO.Path.GetDirectoryName(StartCathePath));
+				string[] files = System.IO.Directory.GetFiles(System.IO.Path.GetDirectoryName(StartCachePath));
 				foreach (string fileName in files)
 				{
 					if (System.IO.File.Exists(fileName))
