@@ -47,7 +47,7 @@ namespace Evvitor.PCCarer.Client.Framework.Nsp
             {
                 resString = resStreamReader.ReadToEnd();
             }
-            return MachineInfoParse.GetIntance().Parse(resString);
+            return MachineInfoParse.GetInstance().Parse(resString);
         }
     }
 
@@ -55,7 +55,7 @@ namespace Evvitor.PCCarer.Client.Framework.Nsp
     {
         public abstract string Parse(string input);
 
-        public static MachineInfoParse GetIntance()
+        public static MachineInfoParse GetInstance()
         {
             return new DefaultMachineInfoParse();
         }
@@ -71,18 +71,18 @@ namespace Evvitor.PCCarer.Client.Framework.Nsp
         /// </summary>
         public override string Parse(string input)
         {
-            bool flag = true;
+            bool searching = true;
             int i = 0;
-            while (flag && i < input.Length - 1)
+            while (searching && i < input.Length - 1)
             {
-                string temp = input.Substring(i, 2);
-                if (Regex.IsMatch(temp, @"^[0-9]+[a-zA-Z]"))
+                string pair = input.Substring(i, 2);
+                if (Regex.IsMatch(pair, @"^[0-9]+[a-zA-Z]"))
                 {
-                    flag = false;
+                    searching = false;
                 }
                 i++;
             }
-            if (flag)
+            if (searching)
                 return input;
             return input.Remove(i + 1);
         }
