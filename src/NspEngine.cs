@@ -27,12 +27,11 @@ namespace Evvitor.PCCarer.Client.Framework.Nsp
                 {
                     serverURL = !string.IsNullOrEmpty(ConfigurationManager.AppSettings["NspServerUrl"]) ? ConfigurationManager.AppSettings["NspServerUrl"] : "http://nsp.example/client/nsbmid.do";
                 }
-                NspOperationResult ret = (NspOperationResult)NspWrapper.NSP_SetServerURL(serverURL);
-                return ret;
+                return (NspOperationResult)NspWrapper.NSP_SetServerURL(serverURL);
             }
             catch (Exception ex)
             {
-                throw new Exception("Nsp is not completely installed", ex); ;
+                throw new Exception("Nsp is not completely installed", ex);
             }
         }
 
@@ -48,13 +47,12 @@ namespace Evvitor.PCCarer.Client.Framework.Nsp
                 {
                     clientVersion = "1.0.0.0";
                 }
-                NspOperationResult ret = (NspOperationResult)NspWrapper.NSP_Connect(clientType, clientVersion);
-                return ret;
+                return (NspOperationResult)NspWrapper.NSP_Connect(clientType, clientVersion);
             }
             catch (Exception ex)
             {
 
-                throw new Exception("Nsp is not completely installed", ex); ;
+                throw new Exception("Nsp is not completely installed", ex);
             }
         }
 
@@ -62,10 +60,9 @@ namespace Evvitor.PCCarer.Client.Framework.Nsp
         {
             try
             {
-                NspOperationResult ret = (NspOperationResult)NspWrapper.NSP_Disconnect();
-                return ret;
+                return (NspOperationResult)NspWrapper.NSP_Disconnect();
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 // Disconnect runs only in finally blocks, so a missing library is answered as a
                 // result rather than thrown over the caller's own result.
@@ -77,10 +74,9 @@ namespace Evvitor.PCCarer.Client.Framework.Nsp
         {
             try
             {
-                NspOperationResult ret = (NspOperationResult)NspWrapper.NSP_Login2();
-                return ret;
+                return (NspOperationResult)NspWrapper.NSP_Login2();
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 throw new Exception("Nsp is not completely installed");
             }
@@ -237,7 +233,7 @@ namespace Evvitor.PCCarer.Client.Framework.Nsp
             {
                 ret = (NspOperationResult)NspWrapper.NSP_GetIPInfo(ref info);
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 throw new Exception("Nsp is not completely installed");
             }
@@ -247,7 +243,7 @@ namespace Evvitor.PCCarer.Client.Framework.Nsp
 
         private static bool byteEqualZero(byte arg)
         {
-            if (arg == byte.Parse("0"))
+            if (arg == 0)
             {
                 return true;
             }
@@ -299,7 +295,7 @@ namespace Evvitor.PCCarer.Client.Framework.Nsp
                         byte[] userInfoExArray = new byte[1024];
                         try
                         {
-                            ret = (NspOperationResult)NspWrapper.NSP_GetUserInfoEx(userInfoExArray, 1024);
+                            ret = (NspOperationResult)NspWrapper.NSP_GetUserInfoEx(userInfoExArray, userInfoExArray.Length);
                         }
                         catch
                         {
@@ -318,8 +314,8 @@ namespace Evvitor.PCCarer.Client.Framework.Nsp
                         {
                             //NSP_GetUserInfo
                             USERINFO_EX info = new USERINFO_EX();
-                            int temp = 0;
-                            ret = (NspOperationResult)NspWrapper.NSP_GetUserInfo(ref info, ref temp);
+                            int isDefaultInfo = 0;
+                            ret = (NspOperationResult)NspWrapper.NSP_GetUserInfo(ref info, ref isDefaultInfo);
                             if (ret == NspOperationResult.Success)
                             {
                                 UserInfo user = new UserInfo(info);
@@ -328,7 +324,7 @@ namespace Evvitor.PCCarer.Client.Framework.Nsp
                                 userInfo.MobilePhone = user.MobilePhone;
                                 userInfo.PurchaseDate = user.BuyDate;
                                 userInfo.Email = user.Email;
-                                IpInfo ipInfo = new IpInfo();
+                                IpInfo ipInfo;
                                 if (GetIPInfo(out ipInfo) == NspOperationResult.Success)
                                 {
                                     userInfo.Province = ipInfo.Province;
@@ -450,7 +446,7 @@ namespace Evvitor.PCCarer.Client.Framework.Nsp
                 }
                 return ret;
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 return NspOperationResult.OperationFailure;
 
