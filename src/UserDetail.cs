@@ -289,67 +289,66 @@ namespace Evvitor.PCCarer.Client.Framework.Nsp
         public void FromString(string expression)
         {
             // A null expression returns at once and leaves every field unchanged.
-            string s = expression as String;
-            if (s == null)
+            if (expression == null)
                 return;
             // Empty entries are dropped, so doubled or trailing '&' separators are ignored.
-            string[] temp = s.Split(new char[] { '&' }, StringSplitOptions.RemoveEmptyEntries);
+            string[] pairs = expression.Split(new char[] { '&' }, StringSplitOptions.RemoveEmptyEntries);
             // The instance is not reset first, so any key missing from the text keeps its current
             // value.
-            foreach (string t in temp)
+            foreach (string pair in pairs)
             {
                 // A pair with an empty value such as "phone=" yields one part and is skipped,
                 // keeping the old value. A value that holds '=' yields more than two parts and is
                 // skipped as well.
-                string[] st = t.Split(new char[] { '=' },StringSplitOptions.RemoveEmptyEntries);
-                if (st.Length == 2)
+                string[] keyValue = pair.Split(new char[] { '=' },StringSplitOptions.RemoveEmptyEntries);
+                if (keyValue.Length == 2)
                 {
                     // Keys are matched case-sensitively, and unknown keys fall through to default
                     // and are ignored.
-                    switch (st[0])
+                    switch (keyValue[0])
                     {
                         case "customername":
-                            customerName = st[1];
+                            customerName = keyValue[1];
                             break;
                         case "gender":
                             // The raw text is stored, so the Gender getter decides later how to
                             // map it.
-                            gender = st[1];
+                            gender = keyValue[1];
                             break;
                         case "phone":
-                            phone = st[1];
+                            phone = keyValue[1];
                             break;
                         case "mobilephone":
-                            mobilePhone = st[1];
+                            mobilePhone = keyValue[1];
                             break;
                         case "email":
-                            email = st[1];
+                            email = keyValue[1];
                             break;
                         case "purchasedate":
                             // The date text is kept as given and is only parsed when PurchaseDate
                             // is read.
-                            purchaseDate = st[1];
+                            purchaseDate = keyValue[1];
                             break;
                         case "companyname":
-                            companyName = st[1];
+                            companyName = keyValue[1];
                             break;
                         case "postcode":
-                            postCode = st[1];
+                            postCode = keyValue[1];
                             break;
                         case "purchaseadd":
-                            purchaseAdd = st[1];
+                            purchaseAdd = keyValue[1];
                             break;
                         case "province":
-                            province = st[1];
+                            province = keyValue[1];
                             break;
                         case "city":
-                            city = st[1];
+                            city = keyValue[1];
                             break;
                         case "county":
-                            county = st[1];
+                            county = keyValue[1];
                             break;
                         case "address":
-                            address = st[1];
+                            address = keyValue[1];
                             break;
                         default:
                             break;
